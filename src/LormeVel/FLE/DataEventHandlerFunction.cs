@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace  LormeVel.FLE
+{
+	/// <summary>
+	/// Handlers either take no arguments or receive a single CEvent.
+	/// </summary>
+	public delegate void EventHandlerFunction ();
+	public delegate void DataEventHandlerFunction (CEvent e);
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class SA_Texture : MonoBehaviour {
+
+	void Awake () {
+		// Gives this renderer its own material, so setting texture leaves other objects unchanged.
+		GetComponent<Renderer>().material = new Material(GetComponent<Renderer>().material);
+	}
+
+	public Texture texture {
+
+		get {
+			return GetComponent<Renderer>().material.mainTexture;
+		}
+
+		set {
+			GetComponent<Renderer>().material.mainTexture = value;
+		}
+
+	}
+}
