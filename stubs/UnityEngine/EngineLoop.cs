@@ -224,7 +224,7 @@ namespace UnityEngine
                 if (to is Component k) k.gameObject = (GameObject)map[((Component)from).gameObject];
                 for (var t = from.GetType(); t != typeof(object); t = t.BaseType)
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (!f.IsNotSerialized && (!(from is MonoBehaviour) || f.IsPublic || f.IsDefined(typeof(SerializeField))))
+                        if (!f.IsDefined(typeof(NonSerializedAttribute)) && (!(from is MonoBehaviour) || f.IsPublic || f.IsDefined(typeof(SerializeField))))
                             f.SetValue(to, CopyValue(f.GetValue(from), map));
                 if (to is GameObject g) { g.asset = g.ddol = false; objects.Add(g); }
             }
