@@ -54,18 +54,21 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
     }
 
+    // Only its rectangle across x and y counts: rays and the mouse go along z.
+    public class BoxCollider : Collider
+    {
+        public Vector3 size { get; set; } = Vector3.one;
+        public Vector3 center { get; set; }
+        internal bool Holds(Vector2 p) => Physics2D.Holds(transform, center, size, p);
+    }
+
     public class Collider2D : Behaviour { }
 
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = new Vector2(1, 1);
         public Vector2 offset { get; set; }
-        internal Vector3 centre => transform.position + Vector3.Scale(offset, transform.lossyScale);
-        internal bool Holds(Vector2 p)
-        {
-            Vector3 c = centre, s = transform.lossyScale;
-            return Mathf.Abs(p.x - c.x) <= Mathf.Abs(size.x * s.x) / 2 && Mathf.Abs(p.y - c.y) <= Mathf.Abs(size.y * s.y) / 2;
-        }
+        internal bool Holds(Vector2 p) => Physics2D.Holds(transform, offset, size, p);
     }
 
     public class Rigidbody2D : Component
@@ -103,5 +106,12 @@ namespace UnityEngine
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction) =>
             EngineLoop.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<BoxCollider2D>())
                 .Where(b => b.enabled && b.Holds(origin)).Select(b => new RaycastHit2D { collider = b }).ToArray();
+
+        internal static Vector3 Centre(Transform t, Vector3 offset) => t.position + Vector3.Scale(offset, t.lossyScale);
+        internal static bool Holds(Transform t, Vector3 offset, Vector3 size, Vector2 p)
+        {
+            Vector3 c = Centre(t, offset), s = t.lossyScale;
+            return Mathf.Abs(p.x - c.x) <= Mathf.Abs(size.x * s.x) / 2 && Mathf.Abs(p.y - c.y) <= Mathf.Abs(size.y * s.y) / 2;
+        }
     }
 }

@@ -75,11 +75,12 @@ namespace UnityEngine
         }
         public static void Run(float seconds) => RunUntil(() => false, seconds);
 
-        // Input for the next frame: a press over the object's collider centre, released on the frame after.
+        // Input for the next frame: a press over the object's collider centre (2D or 3D box), released on the frame after.
         public static void Click(GameObject go)
         {
             var box = go.GetComponent<BoxCollider2D>();
-            Press(box is null ? go.transform.position : box.centre);
+            var box3d = go.GetComponent<BoxCollider>();
+            Press(Physics2D.Centre(go.transform, box is not null ? box.offset : box3d is not null ? box3d.center : Vector3.zero));
             Input.releaseAfterPress = true;
         }
         public static void Press(Vector3 world)
@@ -112,7 +113,10 @@ namespace UnityEngine
         static void Mouse()
         {
             var cam = Camera.main;
-            var hit = cam is null ? null : Physics2D.Raycast(cam.ScreenToWorldPoint(Input.mousePosition), Vector2.zero).collider?.gameObject;
+            if (cam is null) return;
+            Vector3 p = cam.ScreenToWorldPoint(Input.mousePosition);
+            var hit = Physics2D.Raycast(p, Vector2.zero).collider?.gameObject ?? objects.Where(g => g.activeInHierarchy)
+                .SelectMany(g => g.components.OfType<BoxCollider>()).FirstOrDefault(b => b.enabled && b.Holds(p))?.gameObject;
             if (!ReferenceEquals(hit, hovered))
             {
                 if (hovered) SendAll(hovered, "OnMouseExit");
@@ -120,6 +124,7 @@ namespace UnityEngine
                 hovered = hit;
             }
             if (hit) SendAll(hit, "OnMouseOver");
+            if (hit && Input.GetMouseButtonDown(0)) SendAll(hit, "OnMouseDown");
         }
         static void SendAll(GameObject go, string message)
         {

@@ -1,29 +1,11 @@
 using UnityEngine;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Game.Tests
 {
     // The display helpers, each run by EngineLoop on the objects its scene would give it.
-    public class DisplayHelpersTests
+    public class DisplayHelpersTests : GameTest
     {
-        public DisplayHelpersTests() => EngineLoop.Reset();
-
-        static Camera MainCamera()
-        {
-            var cam = new GameObject("Main Camera") { tag = "MainCamera" };
-            cam.transform.position = new Vector3(0, 0, -10);
-            return cam.AddComponent<Camera>();
-        }
-
-        static T Make<T>(Vector3 position) where T : Component
-        {
-            var go = new GameObject(typeof(T).Name);
-            go.transform.position = position;
-            return go.AddComponent<T>();
-        }
-
         [Fact]
         public void CameraSizeFollowsTheAspectBand()
         {
@@ -42,10 +24,10 @@ namespace Game.Tests
         public void DialogueBreaksTheTextAndScalesWithTheCamera()
         {
             var cam = MainCamera();
-            var dialog = Make<dialogue>(Vector3.zero);
-            dialog.text = Make<TextMesh>(Vector3.zero);
-            dialog.yes_text = Make<TextMesh>(Vector3.zero);
-            dialog.no_text = Make<TextMesh>(Vector3.zero);
+            var dialog = Make<dialogue>();
+            dialog.text = Make<TextMesh>();
+            dialog.yes_text = Make<TextMesh>();
+            dialog.no_text = Make<TextMesh>();
 
             dialog.set(new string('a', 50), "Yes", "No");
             Assert.Equal(new string('a', 22) + "\n" + new string('a', 22) + "\n" + new string('a', 6), dialog.text.text);
@@ -64,9 +46,9 @@ namespace Game.Tests
         {
             var parent = new GameObject("parent");
             parent.transform.position = new Vector3(1, 2, 0);
-            var left = Make<fixed_postion>(Vector3.zero);
-            var right = Make<fixed_postion>(Vector3.zero);
-            var still = Make<fixed_postion>(Vector3.zero);
+            var left = Make<fixed_postion>();
+            var right = Make<fixed_postion>();
+            var still = Make<fixed_postion>();
             foreach (var (f, x) in new[] { (left, -5f), (right, 3f), (still, 3f) })
             {
                 f.transform.parent = parent.transform;
@@ -87,9 +69,9 @@ namespace Game.Tests
         [Fact]
         public void NoRotateTiltsFourDegreesPerUnitFromTheCentre()
         {
-            var right = Make<no_rotate>(new Vector3(2, 1, 0));
-            var left = Make<no_rotate>(new Vector3(-2, 1, 0));
-            var still = Make<no_rotate>(new Vector3(2, 1, 0));
+            var right = Make<no_rotate>(2, 1);
+            var left = Make<no_rotate>(-2, 1);
+            var still = Make<no_rotate>(2, 1);
             still.Fixed = true;
             foreach (var r in new[] { right, left, still }) r.transform.rotation = Quaternion.Euler(0, 0, 30);
 
@@ -103,7 +85,7 @@ namespace Game.Tests
         public void SortingOrderIsScreenWidthLessScreenY()
         {
             MainCamera();
-            var order = Make<order_layer_id>(new Vector3(0, 1, 0));
+            var order = Make<order_layer_id>(0, 1);
             var sprite = order.gameObject.AddComponent<SpriteRenderer>();
             EngineLoop.Frame();
             Assert.Equal(1280 - 432, sprite.sortingOrder);
@@ -112,7 +94,7 @@ namespace Game.Tests
         [Fact]
         public void Text3dSetsTheSortingLayer()
         {
-            var mesh = Make<TextMesh>(Vector3.zero);
+            var mesh = Make<TextMesh>();
             var text = mesh.gameObject.AddComponent<text3d>();
             text.layer = "UI";
             EngineLoop.Frame();
@@ -122,7 +104,7 @@ namespace Game.Tests
         [Fact]
         public void TimeDestrRemovesTheObjectAfterItsTime()
         {
-            var timed = Make<time_destr>(Vector3.zero);
+            var timed = Make<time_destr>();
             timed.time = 0.5f;
             EngineLoop.Run(0.46f);
             Assert.True(timed.gameObject);
@@ -134,10 +116,10 @@ namespace Game.Tests
         [Fact]
         public void LabelReadsTheFirstChildTextAndWritesAll()
         {
-            var label = Make<SA_Label>(Vector3.zero);
+            var label = Make<SA_Label>();
             Assert.Equal("", label.text);
-            var first = Make<TextMesh>(Vector3.zero);
-            var second = Make<TextMesh>(Vector3.zero);
+            var first = Make<TextMesh>();
+            var second = Make<TextMesh>();
             first.transform.parent = label.transform;
             second.transform.parent = label.transform;
             first.text = "one";
@@ -152,9 +134,9 @@ namespace Game.Tests
         {
             SA_StatusBar.text = "lost";
             Assert.Equal("", SA_StatusBar.text);
-            var bar = Make<SA_StatusBar>(Vector3.zero);
-            bar.title = Make<TextMesh>(Vector3.zero);
-            bar.shadow = Make<TextMesh>(Vector3.zero);
+            var bar = Make<SA_StatusBar>();
+            bar.title = Make<TextMesh>();
+            bar.shadow = Make<TextMesh>();
             SA_StatusBar.text = "Online";
             Assert.Equal("Online", bar.title.text);
             Assert.Equal("Online", bar.shadow.text);
@@ -165,7 +147,7 @@ namespace Game.Tests
         public void TextureGivesEachRendererItsOwnMaterial()
         {
             var shared = new Material { mainTexture = new Texture2D(1, 1) };
-            var plain = Make<Renderer>(Vector3.zero);
+            var plain = Make<Renderer>();
             plain.material = shared;
             var textured = new GameObject("textured");
             textured.AddComponent<Renderer>().material = shared;
