@@ -457,7 +457,7 @@ public class GameClient : MonoBehaviour
         {
             SetStreemState(new GP_RTM_Room
             {
-                status = GP_RTM_RoomStatus.CANCELLED
+                status = GP_RTM_RoomStatus.GP_RTM_Room_CANCELED
             });
             print("Refuse Invatation");
         }
@@ -468,7 +468,7 @@ public class GameClient : MonoBehaviour
         smartFox.Send(new LeaveRoomRequest());
         SetStreemState(new GP_RTM_Room
         {
-            status = GP_RTM_RoomStatus.BETWEEN_STATES
+            status = GP_RTM_RoomStatus.GP_RTM_Room_STARTED
         });
         SFSObject sfso;
         sfso = new SFSObject();
@@ -769,12 +769,12 @@ public class GameClient : MonoBehaviour
                     if (ImageConversion.LoadImage(photo, a.GetByteArray("photo").Bytes))
                     {
                         GameSettings.user2.ico = GameSettings.CreateSpriteFromTexture(photo);
-                        PhotoСache.AddPhoto(login, GameSettings.CreateSpriteFromTexture(photo));
+                        PhotoCache.AddPhoto(login, GameSettings.CreateSpriteFromTexture(photo));
                     }
                 }
                 else
                 {
-                    PhotoСache.AddPhoto(login, null);
+                    PhotoCache.AddPhoto(login, null);
                 }
 
 
@@ -793,10 +793,10 @@ public class GameClient : MonoBehaviour
 
                 if (ImageConversion.LoadImage(photo, a.GetByteArray("photo").Bytes))
                 {
-                    PhotoСache.AddPhoto(login, GameSettings.CreateSpriteFromTexture(photo));
+                    PhotoCache.AddPhoto(login, GameSettings.CreateSpriteFromTexture(photo));
                 }
                 else
-                { PhotoСache.AddPhoto(login, null); }
+                { PhotoCache.AddPhoto(login, null); }
 
             }
         }
@@ -808,7 +808,7 @@ public class GameClient : MonoBehaviour
             {
                 SetStreemState(new GP_RTM_Room
                 {
-                    status = GP_RTM_RoomStatus.ACTIVE
+                    status = GP_RTM_RoomStatus.GP_RTM_Room_EXPIRED
                 });
             }
         }
@@ -1143,6 +1143,17 @@ public class GameClient : MonoBehaviour
                 smartFox.Send(new ExtensionRequest("update", dataObj, smartFox.RoomManager.GetJoinedRooms()[0]));
                 timePing2Player_ = Time.time;
             }
+            // The oldest saved operation of each list goes to the server; the next waits for its confirmation.
+            if (isLogin && GameSettings.online && ActionSaveList.Count > 0 && Time.time > syncTimeSyncData)
+            {
+                syncTimeSyncData = Time.time + 3;
+                SendSyncSaveData(ActionSaveList[0]);
+            }
+            if (isLogin && GameSettings.online && ActionSaveListGems.Count > 0 && Time.time > syncTimeSyncDataGems)
+            {
+                syncTimeSyncDataGems = Time.time + 3;
+                SendGemsDataSync(ActionSaveListGems[0]);
+            }
         }
         timeToTimeOut = numberTimeToSend - Time.time;
         timeLastSyncPack = Time.time - timeLastSyncPack_;
@@ -1213,13 +1224,13 @@ public class GameClient : MonoBehaviour
         GP_RTM_Room param = new GP_RTM_Room();
         if (state == "found")
         {
-            param.status = GP_RTM_RoomStatus.INITIALIZING;
+            param.status = GP_RTM_RoomStatus.GP_RTM_Room_FINISHING;
             SetStreemState(param);
             print("Connected to find room");
         }
         if (state == "create")
         {
-            param.status = GP_RTM_RoomStatus.INITIALIZING;
+            param.status = GP_RTM_RoomStatus.GP_RTM_Room_FINISHING;
             SetStreemState(param);
             print("Connected to create room");
         }
@@ -1260,7 +1271,7 @@ public class GameClient : MonoBehaviour
             smartFox.Send(new LeaveRoomRequest());
             SetStreemState(new GP_RTM_Room
             {
-                status = GP_RTM_RoomStatus.BETWEEN_STATES
+                status = GP_RTM_RoomStatus.GP_RTM_Room_STARTED
             });
             SFSObject sfso;
             sfso = new SFSObject();

@@ -183,7 +183,7 @@ public class ads : MonoBehaviour
         // The message only appears when a reward video was requested.
         if (rewardUp)
         {
-            win yes = ((GameObject)Instantiate(Resources.Load("ok"), Vector3.zero, default(Quaternion))).GetComponent<win>();
+            MessageDialog yes = ((GameObject)Instantiate(Resources.Load("ok"), Vector3.zero, default(Quaternion))).GetComponent<MessageDialog>();
             yes.SetWin("No video", "No videos to watch", true);
 
 

@@ -119,7 +119,7 @@ public class streaming : MonoBehaviour
                 {
                     GameSettings.mscript.matc.ResetState();
                     GameSettings.mscript.matc.SetConnState(Localization.get("prepare"));
-                    GameSettings.mscript.matc.SetConneсеt();
+                    GameSettings.mscript.matc.SetConnect();
                     GameSettings.SetUser2("Guest", "", 1, 0, 0, 0, 0, 0, 1, manager_skin.etype.easy.ToString(), "bot");
                     GameSettings.player = GameSettings.eplayer.player1;
                     GameSettings.mscript.SetIco2();
@@ -171,7 +171,7 @@ public class streaming : MonoBehaviour
                 GameSettings.mscript.EndLevel.UserLeft();
 
                 Stopet();
-                AdService.counter = 0;
+                ads.counter = 0;
                 GameSettings.mscript.WinSetup();
             }
             GameSettings.mscript.errorConnect = MainController.eErrorConnect.Leave;
@@ -197,7 +197,7 @@ public class streaming : MonoBehaviour
                 GameSettings.mscript.EndLevel.UserLeft();
 
                 Stopet();
-                AdService.counter = 0;
+                ads.counter = 0;
             }
             if (GameSettings.mode == gameModes.emodes.blitz || GameSettings.mode == gameModes.emodes.champ || GameSettings.mode == gameModes.emodes.worlchamp)
             {
@@ -220,7 +220,7 @@ public class streaming : MonoBehaviour
                 {
                     GameSettings.mscript.matc.ResetState();
                     GameSettings.mscript.matc.SetConnState(Localization.get("prepare"));
-                    GameSettings.mscript.matc.SetConneсеt();
+                    GameSettings.mscript.matc.SetConnect();
                     GameSettings.SetUser2("Guest", "", 1, 0, 0, 0, 0, 0, 1, manager_skin.etype.easy.ToString(), "bot");
                     GameSettings.player = GameSettings.eplayer.player1;
                     GameSettings.mscript.SetIco2();
@@ -336,7 +336,7 @@ public class streaming : MonoBehaviour
                             {
                                 GameSettings.mscript.matc.ResetState();
                                 GameSettings.mscript.matc.SetConnState(Localization.get("prepare"));
-                                GameSettings.mscript.matc.SetConneсеt();
+                                GameSettings.mscript.matc.SetConnect();
                             }
                         }
                           
@@ -984,6 +984,7 @@ public class streaming : MonoBehaviour
                             string imageStr = SpriteDatabase.GetSpriteString(name_pattern);
                             sfsObject.PutBool("avatar", true);
                             sfsObject.PutUtfString("photoStr", imageStr);
+                            SendCMD("PhotoAvatar", sfsObject);
                         }
 
                         //Card INFO
@@ -1107,10 +1108,10 @@ public class streaming : MonoBehaviour
                         lagtime = snulltime - nulltime;
                     }
 
-                    foreach (id_stream i in GameSettings.mscript.gos)
-                        if (i.GetComponent<fishka>() != null)
+                    foreach (id_stream piece in GameSettings.mscript.gos)
+                        if (piece.GetComponent<fishka>() != null)
                         {
-                            i.GetComponent<fishka>().isMotion = false;
+                            piece.GetComponent<fishka>().isMotion = false;
                         }
                 }
 
@@ -1206,11 +1207,11 @@ public class streaming : MonoBehaviour
                                 float y = float.Parse(macro[mc + 4 + p]);
                                 Vector2 pos = new Vector2(x, y) * -1;
                                
-                                foreach (id_stream i in GameSettings.mscript.gos)
-                                    if (i.rid == id)
+                                foreach (id_stream piece in GameSettings.mscript.gos)
+                                    if (piece.rid == id)
                                     {
-                                    i.transform.localPosition = pos;
-                                    i.pos = pos;
+                                    piece.transform.localPosition = pos;
+                                    piece.pos = pos;
                                     }
                             }
                         }
@@ -1231,17 +1232,17 @@ public class streaming : MonoBehaviour
                                 Vector2 pos = new Vector2(x, y) * -1;
                                 pos = Vector2Helper.Round(pos, 4);
 
-                                foreach (id_stream i in GameSettings.mscript.gos)
-                                    if (i.rid == id)
+                                foreach (id_stream piece in GameSettings.mscript.gos)
+                                    if (piece.rid == id)
                                     {
-                                        i.transform.localPosition = pos;
-                                        i.rig.transform.localPosition = pos;
+                                        piece.transform.localPosition = pos;
+                                        piece.rig.transform.localPosition = pos;
                                     }
                             }
 
-                            foreach (id_stream i in GameSettings.mscript.gos)
-                                if (i.rid == idKick)
-                                    i.rig.AddForce(Vector2Helper.Round(new Vector2(kx,ky) * -1, 3));
+                            foreach (id_stream piece in GameSettings.mscript.gos)
+                                if (piece.rid == idKick)
+                                    piece.rig.AddForce(Vector2Helper.Round(new Vector2(kx,ky) * -1, 3));
                         }
 
                         if (macro[mc] == "setKicks" && HasFields(macro, mc, 8))
@@ -1265,21 +1266,21 @@ public class streaming : MonoBehaviour
                                 Vector2 pos = new Vector2(x, y) * -1;
                                 pos = Vector2Helper.Round(pos, 4);
 
-                                foreach (id_stream i in GameSettings.mscript.gos)
-                                    if (i.rid == id)
+                                foreach (id_stream piece in GameSettings.mscript.gos)
+                                    if (piece.rid == id)
                                     {
-                                        i.transform.localPosition = pos;
-                                        i.rig.transform.localPosition = pos;
+                                        piece.transform.localPosition = pos;
+                                        piece.rig.transform.localPosition = pos;
                                     }
                             }
 
-                            foreach (id_stream i in GameSettings.mscript.gos)
-                                if (i.rid == idKick)
-                                    i.rig.AddForce(Vector2Helper.Round(new Vector2(kx, ky) * -1, 3));
+                            foreach (id_stream piece in GameSettings.mscript.gos)
+                                if (piece.rid == idKick)
+                                    piece.rig.AddForce(Vector2Helper.Round(new Vector2(kx, ky) * -1, 3));
 
-                            foreach (id_stream i in GameSettings.mscript.gos)
-                                if (i.rid == sidKick)
-                                    i.rig.AddForce(Vector2Helper.Round(new Vector2(skx, sky) * -1, 3));
+                            foreach (id_stream piece in GameSettings.mscript.gos)
+                                if (piece.rid == sidKick)
+                                    piece.rig.AddForce(Vector2Helper.Round(new Vector2(skx, sky) * -1, 3));
                         }
 
                         if (macro[mc] == "setEndTurn" && HasFields(macro, mc, 3))
@@ -1467,7 +1468,7 @@ public class streaming : MonoBehaviour
                             GameClient.LeaveRoom();
                             GameSettings.mscript.matc.ResetState();
                             GameSettings.mscript.matc.SetConnState(Localization.get("prepare"));
-                            GameSettings.mscript.matc.SetConneсеt();
+                            GameSettings.mscript.matc.SetConnect();
                             GameSettings.mode = gameModes.emodes.ai;
                             GameSettings.player = GameSettings.eplayer.player1;
                             GameSettings.mscript.ai.enabled = true;

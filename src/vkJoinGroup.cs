@@ -144,8 +144,8 @@ public class vkJoinGroup : MonoBehaviour {
 							// subscribes YesNO1 to it.
 							var win = (GameObject)Instantiate(Resources.Load("yesno"),
 						                                  Vector3.zero,Quaternion.identity) as GameObject;
-							win.GetComponent<win>().SetWin("Вступление в сообщество", "Вступить в сообщество\nMini Hockey?");
-							win.GetComponent<win>().OnResult += YesNO1;
+							win.GetComponent<MessageDialog>().SetWin("Вступление в сообщество", "Вступить в сообщество\nMini Hockey?");
+							win.GetComponent<MessageDialog>().OnResult += YesNO1;
 						}
 						else
 						{
@@ -163,8 +163,8 @@ public class vkJoinGroup : MonoBehaviour {
 							// Same flow as group 1, using the second group and its link.
 							var win = (GameObject)Instantiate(Resources.Load("yesno"),
 						                                  Vector3.zero,Quaternion.identity) as GameObject;
-							win.GetComponent<win>().SetWin("Вступление в сообщество", "Вступить в сообщество\nИгры ВКонтакте?");
-							win.GetComponent<win>().OnResult += YesNO2;
+							win.GetComponent<MessageDialog>().SetWin("Вступление в сообщество", "Вступить в сообщество\nИгры ВКонтакте?");
+							win.GetComponent<MessageDialog>().OnResult += YesNO2;
 						}
 						else
 						{
@@ -176,15 +176,15 @@ public class vkJoinGroup : MonoBehaviour {
 		}
 	}
 	
-	void YesNO1(win.eresult obj)
+	void YesNO1(MessageDialog.eresult obj)
 	{
-		if (obj == win.eresult.ok) {
+		if (obj == MessageDialog.eresult.ok) {
 			JoinGroup1();
 		}
 	}
-	void YesNO2(win.eresult obj)
+	void YesNO2(MessageDialog.eresult obj)
 	{
-		if (obj == win.eresult.ok) {
+		if (obj == MessageDialog.eresult.ok) {
 			JoinGroup2();
 		}
 	}

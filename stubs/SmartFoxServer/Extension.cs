@@ -11,6 +11,7 @@ namespace SmartFoxServer
     {
         // The stats of the saved data that an operation's answer carries.
         static readonly string[] stats = { "wins", "fwins", "countgames", "goals", "level", "totalexp", "currentexp", "levelexp" };
+        static readonly string[] money = { "coins", "gold", "aims" };
 
         void Extension(Session s, string cmd, SFSObject p, int roomId)
         {
@@ -189,14 +190,15 @@ namespace SmartFoxServer
             if (action == "getAll")
             {
                 me.Save ??= Copy(p, new SFSObject());
-                return Copy(me.Save, answer);
+                Copy(me.Save, answer).PutUtfString("action", "getAll");
+                return answer;
             }
             int pack = p.GetInt("packID");
             bool done = !me.Packs.Add(pack);
             me.Save ??= new SFSObject();
             if (!done)
                 foreach (var pair in p.data.Where(d => d.Key != "packID" && d.Key != "action"))
-                    me.Save.data[pair.Key] = Changed(action, me.Save.data.GetValueOrDefault(pair.Key), pair.Value);
+                    me.Save.data[pair.Key] = Changed(action, pair.Key, me.Save.data.GetValueOrDefault(pair.Key), pair.Value);
             answer.PutUtfString("action", "getOperationResult");
             answer.PutBool("extId", done);
             answer.PutInt("packID", pack);
@@ -204,13 +206,14 @@ namespace SmartFoxServer
             return answer;
         }
 
-        // Numbers are added, taken away or set; the owned skins ("name;name;") gain those added or are set.
-        static object Changed(string action, object had, object given)
+        // Numbers are added, taken away or set, but the money (coins, gold, aims) only moves by add and remove; the owned
+        // skins ("name;name;") gain those added or are set.
+        static object Changed(string action, string key, object had, object given)
         {
             if (given is string skins)
                 return action == "set" ? skins : action == "add" ? string.Concat(((had as string) ?? "").Split(';').Union(skins.Split(';')).Where(k => k != "").Select(k => k + ";")) : had;
             int kept = had as int? ?? 0, n = (int)given;
-            return action == "add" ? kept + n : action == "remove" ? kept - n : n;
+            return action == "remove" ? kept - n : action == "add" || money.Contains(key) ? kept + n : n;
         }
 
         // The championship's members by score, from position 1.

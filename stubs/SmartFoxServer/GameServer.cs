@@ -61,13 +61,15 @@ namespace SmartFoxServer
         readonly List<GameRoom> rooms = new List<GameRoom>();
         readonly Dictionary<int, (Session from, Session to)> invitations = new Dictionary<int, (Session, Session)>();
         readonly Random random = new Random();
-        readonly TcpListener listener;
+        TcpListener listener;
         int lastId;
 
-        public GameServer(int port = 0) { listener = new TcpListener(IPAddress.Loopback, port); }
+        // Port 0 takes a free port; a server started again keeps its port and what it stored.
+        public GameServer(int port = 0) { Port = port; }
 
         public void Start()
         {
+            listener = new TcpListener(IPAddress.Loopback, Port);
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
             Task.Run(async () =>
@@ -79,7 +81,7 @@ namespace SmartFoxServer
 
         public void Stop()
         {
-            listener.Stop();
+            listener?.Stop();
             lock (gate) foreach (var s in sessions.ToList()) s.Tcp.Close();
         }
 

@@ -79,7 +79,9 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, pivot = pivot };
+        public float pixelsPerUnit { get; private set; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100) =>
+            new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
     }
 
     public class TextAsset : Object
@@ -102,7 +104,6 @@ namespace UnityEngine
 
     public class WWW
     {
-        static readonly HttpClient http = new HttpClient();
         readonly Task fetch;
         byte[] data = new byte[0];
 
@@ -112,6 +113,7 @@ namespace UnityEngine
             {
                 try
                 {
+                    using var http = new HttpClient();
                     var answer = await http.GetAsync(url);
                     data = await answer.Content.ReadAsByteArrayAsync();
                     if (!answer.IsSuccessStatusCode) error = (int)answer.StatusCode + " " + answer.ReasonPhrase;

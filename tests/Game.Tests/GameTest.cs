@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -12,10 +14,25 @@ namespace Game.Tests
         protected GameTest()
         {
             EngineLoop.Reset();
-            foreach (var f in typeof(mt).GetFields()) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+            foreach (var type in new[] { typeof(mt), typeof(GameClient), typeof(GameSettings), typeof(streaming), typeof(Prefs), typeof(Chat), typeof(PhotoCache), typeof(ads) })
+                Fresh(type);
             GooglePlayRTM.invitationUIResult = AdroidActivityResultCodes.RESULT_CANCELED;
             AndroidDialog.answer = AndroidDialogResult.CLOSED;
             GooglePlayConnection.signedIn = false;
+        }
+
+        static readonly Dictionary<FieldInfo, object> initial = new Dictionary<FieldInfo, object>();
+
+        // The game's static state as a new run has it: each static field gets its first value back, and a list or
+        // other object a new one of its kind.
+        static void Fresh(Type type)
+        {
+            foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (f.IsLiteral || f.IsInitOnly) continue;
+                if (!initial.TryGetValue(f, out var first)) initial[f] = first = f.GetValue(null);
+                f.SetValue(null, first == null || first is string || first is Delegate || first.GetType().IsValueType ? first : Activator.CreateInstance(first.GetType()));
+            }
         }
 
         protected static Camera MainCamera(bool kept = false)

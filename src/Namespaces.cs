@@ -1,0 +1,3 @@
+// The namespaces streaming imports for the match state and the simulation.
+namespace GameState { }
+namespace Simulation { }
