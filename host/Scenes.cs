@@ -6,10 +6,48 @@ namespace Host
 {
     public static class Scenes
     {
+        // The game's server.
+        public static string Server = "127.0.0.1";
+        public static int Port = 9933;
+
         public static void Register()
         {
+            EngineLoop.Scenes["logo"] = Logo;
             EngineLoop.Scenes["game"] = Game;
         }
+
+        // The sign-in: the game's client, and login with its provider buttons, texts and input fields.
+        public static void Logo()
+        {
+            Camera();
+            var client = new GameObject("GameClient").AddComponent<GameClient>();
+            client.server = Server;
+            (client.pingText, client.roomText) = (Child(client.gameObject, "ping", 0, 0).AddComponent<UnityEngine.UI.Text>(), Child(client.gameObject, "room", 0, 0).AddComponent<UnityEngine.UI.Text>());
+            client.gameObject.AddComponent<ServerPort>().port = Port;
+            var root = new GameObject("login");
+            var login = root.AddComponent<login>();
+            (login.scene, login.manual_prefix, login.def) = ("main_menu", "m_", new Texture2D(8, 8));
+            login.text = Text(root, "text", 0, 4);
+            login.reff = Child(root, "waiting", 0, 3);
+            login.provs = Child(root, "providers", 0, 0);
+            (login.VkButton, login.FbButton, login.bt_guest) = (LoginButton(login.provs, "vk", -6, 1), LoginButton(login.provs, "fb", -4, 1), LoginButton(login.provs, "guest", -2, 1));
+            (login.bt_gplus, login.bt_gameCenter) = (LoginButton(login.provs, "google", 0, 1), LoginButton(login.provs, "game center", 2, 1));
+            (login.bt_mreg, login.bt_mlog, login.bt_mguest) = (LoginButton(login.provs, "register", -2, -1), LoginButton(login.provs, "log in", 0, -1), LoginButton(login.provs, "manual guest", 2, -1));
+            (login.iName, login.iLogin, login.iPass) = (Field(login.provs, "name"), Field(login.provs, "login"), Field(login.provs, "password"));
+            (login.error_name, login.error_login, login.error_pass) = (Text(login.provs, "name error", 4, 0), Text(login.provs, "login error", 4, -1), Text(login.provs, "password error", 4, -2));
+            login.bt_offline = LoginButton(root, "offline", 0, -3);
+            login.bt_offline.SetActive(false);
+            login.bt_logout = LoginButton(root, "logout", 6, 3);
+        }
+
+        static GameObject LoginButton(GameObject parent, string name, float x, float y)
+        {
+            var button = Button(parent, name, x, y);
+            button.AddComponent<Animator>();
+            return button;
+        }
+
+        static UnityEngine.UI.InputField Field(GameObject parent, string name) => Child(parent, name, 0, 0).AddComponent<UnityEngine.UI.InputField>();
 
         // The match: the pieces of both sides and the ball (streaming sits on the ball, whose id_stream its setEndTurn
         // handling takes), the match controller with its panels, the star bar and the sprites.

@@ -23,7 +23,7 @@ public class login : MonoBehaviour
     public bool isGsucc = false;
     public bool isGameCenterSucc = false;
 
-    private fox fox_;
+    private GameClient fox_;
     public GameObject reff;
     public GameObject provs;
     public GameObject VkButton;
@@ -76,7 +76,7 @@ public class login : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        fox.isReciveDataSave = false;
+        GameClient.isReciveDataSave = false;
         
         Invoke("SocialServices", 0.0f);
         Invoke("INIT", 1f);
@@ -125,13 +125,13 @@ public class login : MonoBehaviour
         if (this.isGsucc)
             bt_gplus.SetActive(true);
 
-        fox_ = fox.Instance;
+        fox_ = GameClient.Instance;
         fox_.OnLoginAction += onLogin;
         fox_.OnReciveMe += onReciveMe;
         fox_.OnConnectionToServer += onConnection;
         fox_.OnReciveDataSave += OnReciveDataSave;
-        forceGuest = fox.forceGuest;
-        text.text = loc.get("connecttoserver");
+        forceGuest = GameClient.forceGuest;
+        text.text = Localization.get("connecttoserver");
 
         print("Google+ " + isGsucc);
         if (!isFacebook && !isManual)
@@ -258,9 +258,9 @@ public class login : MonoBehaviour
     }
     void OnGetPref()
     {
-        fox.Instance.OnGetPref -= OnGetPref;
+        GameClient.Instance.OnGetPref -= OnGetPref;
 
-        fox.GetLike();
+        GameClient.GetLike();
 
         if (GameSettings.isFirstLaunch && !isFirstPrefAnswer)
         {
@@ -295,8 +295,8 @@ public class login : MonoBehaviour
                 gstat_manager.SetEventFirstLaunch("1. Init Prefs", "Logo Scene");
             }
 
-            fox.Instance.OnGetPref += OnGetPref;
-            fox.Instance.GetPref();
+            GameClient.Instance.OnGetPref += OnGetPref;
+            GameClient.Instance.GetPref();
         }
 
         if (Input.GetMouseButtonDown(0))
@@ -379,6 +379,7 @@ public class login : MonoBehaviour
                 if (hit.collider.gameObject == bt_mreg)
                 {
                     timeToReLogin = Time.time + 30;
+                    isRegManual = CheckRegManual();
                     if (isRegManual)
                     {
                         prov = "manual";
@@ -440,8 +441,8 @@ public class login : MonoBehaviour
                     CancelInvoke();
                     provs.SetActive(true);
                     reff.SetActive(false);
-                    fox.LogOutUser();
-                    fox.Instance.Connection();
+                    GameClient.LogOutUser();
+                    GameClient.Instance.Connection();
                 }
             }
         }
@@ -508,7 +509,7 @@ public class login : MonoBehaviour
         else
         {
             print(result.Error);
-            text.text = loc.get("failinFB");
+            text.text = Localization.get("failinFB");
             reff.SetActive(false);
             provs.SetActive(true);
 
@@ -526,7 +527,7 @@ public class login : MonoBehaviour
     {
         reff.SetActive(false);
         provs.SetActive(true);
-        text.text = loc.get("failinVK");
+        text.text = Localization.get("failinVK");
     }
 
     void VKLoging(bool isRegVk)
@@ -597,14 +598,14 @@ public class login : MonoBehaviour
             }
 
             if (text != null)
-                text.text = loc.get("connected");
+                text.text = Localization.get("connected");
         }
         else
         {
             if (provs.activeSelf)
                 provs.SetActive(false);
             reff.SetActive(true);
-            text.text = loc.get("connectedfail");
+            text.text = Localization.get("connectedfail");
 
             if (countToConnect < 1)
             {
@@ -634,7 +635,7 @@ public class login : MonoBehaviour
         {
             EventKind = "login";
             prov = "gplus";
-            text.text = loc.get("loginwithGoogle");
+            text.text = Localization.get("loginwithGoogle");
 
             if (isGsucc)
                 Invoke("LoadGPlus", 1f);
@@ -711,7 +712,7 @@ public class login : MonoBehaviour
         pass_ = PlayerPrefs.GetString("passto");
         name_ = login_;
 
-        text.text = loc.get("manualLogin");
+        text.text = Localization.get("manualLogin");
         Invoke("LoginEnter", 1f);
     }
 
@@ -725,8 +726,17 @@ public class login : MonoBehaviour
         pass_ = GameSettings.CalculateMD5Hash(rPass + "<password-salt>");
         name_ = login_;
 
-        text.text = loc.get("manualLogin");
+        text.text = Localization.get("manualLogin");
         Invoke("LoginEnter", 1f);
+    }
+
+    // A name, and a login and password as long as the login button asks; each problem shows in its error text.
+    bool CheckRegManual()
+    {
+        error_name.text = iName.text.Trim().Length > 0 ? "" : Localization.get("id_error_name");
+        error_login.text = iLogin.text.Trim().Length > 2 ? "" : Localization.get("id_error_login");
+        error_pass.text = iPass.text.Trim().Length > 4 ? "" : Localization.get("id_error_pass");
+        return error_name.text + error_login.text + error_pass.text == "";
     }
 
     void regManual(string rName, string rLogin, string rPass)
@@ -734,7 +744,7 @@ public class login : MonoBehaviour
         provConnect = true;
         EventKind = "reg";
         prov = "manual";
-        text.text = loc.get("id_registration");
+        text.text = Localization.get("id_registration");
 
         login_ = manual_prefix + rLogin;
         pass_ = GameSettings.CalculateMD5Hash(rPass + "<password-salt>");
@@ -756,7 +766,7 @@ public class login : MonoBehaviour
         pass_ = PlayerPrefs.GetString("passto");
         name_ = login_;
 
-        text.text = loc.get("loginwithGuest");
+        text.text = Localization.get("loginwithGuest");
         Invoke("LoginEnter", 1f);
     }
 
@@ -766,7 +776,7 @@ public class login : MonoBehaviour
         EventKind = "reg";
         prov = "guest";
 
-        text.text = loc.get("regwithGuest");
+        text.text = Localization.get("regwithGuest");
         login_ = string.Empty;
         pass_ = string.Empty;
         id_ = string.Empty;
@@ -784,13 +794,13 @@ public class login : MonoBehaviour
         GameSettings.provider = this.prov;
 
         isSync = true;
-        text.text = loc.get("id_synchronization");
+        text.text = Localization.get("id_synchronization");
     }
 
     void OnReciveDataSave()
     {
         IsReciveSyncData = true;
-        fox.GetScoreChamp(0);
+        GameClient.GetScoreChamp(0);
     }
 
 
@@ -812,7 +822,7 @@ public class login : MonoBehaviour
                     Prefs.SetString("loginto", login_);
                     Prefs.SetString("passto", pass_);
 
-                    fox.LogOutUser();
+                    GameClient.LogOutUser();
                     loginGuest();
                     return;
                 }
@@ -827,11 +837,11 @@ public class login : MonoBehaviour
             Prefs.SetString("loginto", login_);
             Prefs.SetString("passto", pass_);
 
-            fox.isLoginUser = true;
-            fox.passUser = pass_;
-            fox.loginUser = login_;
+            GameClient.isLoginUser = true;
+            GameClient.passUser = pass_;
+            GameClient.loginUser = login_;
 
-            text.text = loc.get("loadprofile");
+            text.text = Localization.get("loadprofile");
 
             if (GameSettings.isFirstLaunch && !isFirstLoginAnswer)
             {
@@ -839,7 +849,7 @@ public class login : MonoBehaviour
                 gstat_manager.SetEventFirstLaunch("2. Load Login", "Logo Scene");
             }
 
-            fox.LoadMe();
+            GameClient.LoadMe();
             print("LoadMe ...");
         }
         else
@@ -855,7 +865,7 @@ public class login : MonoBehaviour
             if (error.Equals("3"))
             {
                 timeToReLogin = Time.time + 30;
-                text.text = loc.get("usernotExt");
+                text.text = Localization.get("usernotExt");
                 EventKind = "reg";
                 isLogging = false;
                 isReged = false;
@@ -894,7 +904,7 @@ public class login : MonoBehaviour
             if (error.Equals("2"))
             {
 
-                text.text = loc.get("failloginGuest");
+                text.text = Localization.get("failloginGuest");
                 timeToReLogin = Time.time + 10;
                 if (provs != null)
                     provs.SetActive(true);
@@ -906,15 +916,15 @@ public class login : MonoBehaviour
             {
                 provs.SetActive(true);
                 isReged = false;
-                text.text = loc.get("badloginpass");
+                text.text = Localization.get("badloginpass");
 
                 if (this.prov == "manual" && EventKind == "reg")
                 {
-                    text.text = loc.get("id_userexist");
+                    text.text = Localization.get("id_userexist");
                 }
                 else if (this.prov == "manual" && EventKind == "login")
                 {
-                    text.text = loc.get("badloginpass");
+                    text.text = Localization.get("badloginpass");
                 }
 
                 timeToReLogin = Time.time + 10;
@@ -931,7 +941,7 @@ public class login : MonoBehaviour
             gstat_manager.SetEventFirstLaunch("1. Init Login", "Logo Scene");
 		}
 		
-        fox.Login(this.id_, this.pass_);
+        GameClient.Login(this.id_, this.pass_);
     }
 
     void Reg() //регистрация все провайдеров
@@ -946,7 +956,7 @@ public class login : MonoBehaviour
             isReged = true;
 
             print(loginID_);
-            fox.Registration(this.id_, this.pass_, this.name_, this.photo, string.Empty, loginID_);
+            GameClient.Registration(this.id_, this.pass_, this.name_, this.photo, string.Empty, loginID_);
         }
     }
 
@@ -1077,7 +1087,7 @@ public class login : MonoBehaviour
         }
         else
         {
-            text.text = loc.get("failloadprofile");
+            text.text = Localization.get("failloadprofile");
             if (provs != null)
                 provs.SetActive(true);
             if (reff != null)
@@ -1209,31 +1219,31 @@ public class login : MonoBehaviour
             switch (Application.systemLanguage)
             {
                 case SystemLanguage.Russian:
-                    loc.default_language = SystemLanguage.Russian;
+                    Localization.default_language = SystemLanguage.Russian;
                     break;
                 case SystemLanguage.English:
-                    loc.default_language = SystemLanguage.English;
+                    Localization.default_language = SystemLanguage.English;
                     break;
                 case SystemLanguage.Czech:
-                    loc.default_language = SystemLanguage.Czech;
+                    Localization.default_language = SystemLanguage.Czech;
                     break;
                 case SystemLanguage.German:
-                    loc.default_language = SystemLanguage.German;
+                    Localization.default_language = SystemLanguage.German;
                     break;
                 case SystemLanguage.Spanish:
-                    loc.default_language = SystemLanguage.Spanish;
+                    Localization.default_language = SystemLanguage.Spanish;
                     break;
                 case SystemLanguage.Ukrainian:
-                    loc.default_language = SystemLanguage.Ukrainian;
+                    Localization.default_language = SystemLanguage.Ukrainian;
                     break;
                 case SystemLanguage.Slovak:
-                    loc.default_language = SystemLanguage.Slovak;
+                    Localization.default_language = SystemLanguage.Slovak;
                     break;
                 case SystemLanguage.French:
-                    loc.default_language = SystemLanguage.French;
+                    Localization.default_language = SystemLanguage.French;
                     break;
                 default:
-                    loc.default_language = SystemLanguage.English;
+                    Localization.default_language = SystemLanguage.English;
                     break;
             }
             return;
@@ -1242,34 +1252,34 @@ public class login : MonoBehaviour
         switch (PlayerPrefs.GetString("lang"))
         {
             case "Rus":
-                loc.default_language = SystemLanguage.Russian;
+                Localization.default_language = SystemLanguage.Russian;
                 break;
             case "Eng":
-                loc.default_language = SystemLanguage.English;
+                Localization.default_language = SystemLanguage.English;
                 break;
             case "Cze":
-                loc.default_language = SystemLanguage.Czech;
+                Localization.default_language = SystemLanguage.Czech;
                 break;
             case "Ger":
-                loc.default_language = SystemLanguage.German;
+                Localization.default_language = SystemLanguage.German;
                 break;
             case "Spa":
-                loc.default_language = SystemLanguage.Spanish;
+                Localization.default_language = SystemLanguage.Spanish;
                 break;
             case "Ukr":
-                loc.default_language = SystemLanguage.Ukrainian;
+                Localization.default_language = SystemLanguage.Ukrainian;
                 break;
             case "Port":
-                loc.default_language = SystemLanguage.Portuguese;
+                Localization.default_language = SystemLanguage.Portuguese;
                 break;
             case "Slovak":
-                loc.default_language = SystemLanguage.Slovak;
+                Localization.default_language = SystemLanguage.Slovak;
                 break;
             case "French":
-                loc.default_language = SystemLanguage.French;
+                Localization.default_language = SystemLanguage.French;
                 break;
             default:
-                loc.default_language = SystemLanguage.English;
+                Localization.default_language = SystemLanguage.English;
                 break;
         }
     }

@@ -217,7 +217,7 @@ public class tutorial : MonoBehaviour {
 	private void ShowInfoPanel()
     {
         if(infoPanel)
-            infoPanel.Show(loc.get(tutorialTextID), 3);
+            infoPanel.Show(Localization.get(tutorialTextID), 3);
     }
 
     public void OneShoot () {

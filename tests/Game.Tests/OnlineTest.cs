@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading.Tasks;
 using Sfs2X;
 using Sfs2X.Core;
 using Sfs2X.Entities;
@@ -64,6 +67,26 @@ namespace Game.Tests
         protected Account AccountOf(string login) => server.Accounts.Find(a => a.Login == login);
 
         protected static byte[] Png(int width, int height) => new Texture2D(width, height).EncodeToPNG();
+
+        // A local web server that answers every GET with body; its address.
+        protected static string Serve(byte[] body)
+        {
+            var web = new TcpListener(IPAddress.Loopback, 0);
+            web.Start();
+            Task.Run(() =>
+            {
+                for (int served = 0; served < 5; served++)
+                {
+                    using var browser = web.AcceptTcpClient();
+                    var stream = browser.GetStream();
+                    stream.ReadAtLeast(new byte[4096], 1, false);
+                    stream.Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n"));
+                    stream.Write(body);
+                }
+                web.Stop();
+            });
+            return "http://127.0.0.1:" + ((IPEndPoint)web.LocalEndpoint).Port + "/photo.png";
+        }
 
         protected static SFSObject Params(params object[] keysAndValues)
         {
