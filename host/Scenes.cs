@@ -12,8 +12,21 @@ namespace Host
 
         public static void Register()
         {
+            EngineLoop.Scenes["init"] = Init;
             EngineLoop.Scenes["logo"] = Logo;
             EngineLoop.Scenes["game"] = Game;
+        }
+
+        // The first scene: the version check and splash (controller) under the preloader panel ("ValraTia").
+        public static void Init()
+        {
+            var cam = Camera();
+            var panel = new GameObject("ValraTia").AddComponent<valratia>();
+            (panel.button, panel.spriteExit) = (Sprite(panel.gameObject, "button"), new Sprite());
+            var root = new GameObject("controller");
+            var controller = root.AddComponent<controller>();
+            (controller.scene, controller.version, controller.url_market) = ("logo", 1, "market://details?id=minihockey");
+            (controller.logo, controller.anim, controller.cam) = (Sprite(root, "splash"), root.AddComponent<Animator>(), cam.gameObject);
         }
 
         // The sign-in: the game's client, and login with its provider buttons, texts and input fields.

@@ -19,7 +19,7 @@ public class exit_game : MonoBehaviour {
 				if(hit.collider.gameObject == gameObject)
 				{
                     Camera.main.gameObject.SetActive(false);
-                    pjw.Show(1, "");
+                    PreloaderPanel.Show(1, "");
                 }
 			}
 		}

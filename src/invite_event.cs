@@ -57,7 +57,7 @@ public class invite_event : MonoBehaviour {
  
 mt.ai = false;
 mt.CurrentPlayer = mt.eCurrentPlayer.blue;
-caltaza.Hide();
+PreloaderPanel.Hide();
  // The scene load is requested before the invitation is accepted; LoadLevel takes effect later, so
  // this method finishes first.
  Application.LoadLevel ("test");
@@ -121,7 +121,7 @@ SA_Singleton<GooglePlayRTM>.instance.AcceptInvitation(gp.Id);
                     if (ray.collider.gameObject == dialog.yes)
                     {
                       dialog.gameObject.SetActive(false);
-         caltaza.Hide();
+         PreloaderPanel.Hide();
          
       mt.config_game = true;
           

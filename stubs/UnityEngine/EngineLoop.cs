@@ -191,6 +191,7 @@ namespace UnityEngine
             foreach (var g in objects.Where(g => g.transform.parent is null && !g.ddol).ToList()) Kill(g);
             Application.loadedLevelName = name;
             Application.loadedLevel = Scenes.IndexOf(name);
+            Debug.Log("Scene " + name);
             if (Scenes.TryGetValue(name, out var build)) Build(build);
             else Debug.Log("Scene '" + name + "' is not built here: it loads empty.");
             foreach (var g in objects.ToList()) Awaken(g);

@@ -85,7 +85,7 @@ namespace Game.Tests
                 }
                 web.Stop();
             });
-            return "http://127.0.0.1:" + ((IPEndPoint)web.LocalEndpoint).Port + "/photo.png";
+            return "http://127.0.0.1:" + ((IPEndPoint)web.LocalEndpoint).Port + "/";
         }
 
         protected static SFSObject Params(params object[] keysAndValues)
