@@ -28,7 +28,7 @@ public class champEnd : MonoBehaviour
         if (GameSettings.fox != null)
         {
             GameSettings.fox.OnGetLidersChampOfEnd += OnGetLidersChampOfEnd;
-            fox.getLidersChampOfEnd();
+            GameClient.getLidersChampOfEnd();
         }
     }
 
