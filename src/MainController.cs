@@ -28,6 +28,8 @@ public class MainController : MonoBehaviour
     public GameObject turn1, turn2;
     public bool isReciveEndTurn, isReciveResetTurn, isResetTurn, isUserLeave;
     public float timeToResetTurn;
+    // When the replay of the simulation's step ends.
+    private float playUntil;
 
     void Awake()
     {
@@ -76,9 +78,20 @@ public class MainController : MonoBehaviour
         endgame = false;
     }
 
-    // Replays a step of the server's simulation: each piece gets its kick, then goes through its keyframes.
+    void Update()
+    {
+        if (Simulation.Simulator.Instance.isPlay && Time.time >= playUntil)
+            Simulation.Simulator.Instance.isPlay = false;
+    }
+
+    // Replays a step of the server's simulation: each piece gets its kick, then goes through its keyframes; the
+    // simulation plays until the last of them.
     public void Kick(Dictionary<string, SerializableVector3> kicks, Dictionary<string, List<Key>> keys)
     {
+        foreach (List<Key> frames in keys.Values)
+            foreach (Key key in frames)
+                playUntil = System.Math.Max(playUntil, Time.time + key.time);
+        Simulation.Simulator.Instance.isPlay = playUntil > Time.time;
         foreach (id_stream piece in gos)
         {
             SerializableVector3 force;

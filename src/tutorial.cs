@@ -61,7 +61,7 @@ public class tutorial : MonoBehaviour {
 	public GameObject skipBtn;
 	public GameObject endTutorialInfo;
 
-	public button backButton;
+	public open_scene backButton;
 	public GameInfoPanel infoPanel;
 	public string tutorialTextID;
 
@@ -150,11 +150,11 @@ public class tutorial : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Loads nameGameScene, as LoadGameScene does; nameNextScene is not read here.
+	/// Loads the next level of the tutorial.
 	/// </summary>
 	private void LoadNextScene()
 	{
-		Application.LoadLevel (nameGameScene);
+		Application.LoadLevel (nameNextScene);
 	}
 
 
@@ -297,11 +297,11 @@ public class tutorial : MonoBehaviour {
 		Invoke ("Fail", 4);
 	}
 	void Update () {
-		if (Simulation.Instance.isPlay) {
+		if (Simulation.Simulator.Instance.isPlay) {
 			GameSettings.motion = true;
 		}
 		// The simulation stopped after a shot with no goal: this counts as a miss.
-		if (!Simulation.Instance.isPlay && GameSettings.motion && !fail && !finish) {
+		if (!Simulation.Simulator.Instance.isPlay && GameSettings.motion && !fail && !finish) {
 			FailSet ();
 		}
 

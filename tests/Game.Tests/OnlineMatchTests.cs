@@ -121,6 +121,17 @@ namespace Game.Tests
             Until(() => Piece("p2_2").act.Count == 1);
             EngineLoop.Run(0.3f);
             Assert.Single(Piece("p2_2").act);
+
+            var step = new SFSObject();
+            step.PutUtfString("CMD", "Step");
+            step.PutUtfString("Keys", "{\"p1_1\":[{\"time\":0.4,\"position\":{\"x\":1,\"y\":1,\"z\":0}}]}");
+            step.PutUtfString("NullPositions", "{\"p1_1\":{\"x\":2,\"y\":3,\"z\":0}}");
+            step.PutUtfString("Kicks", "{}");
+            bob.Send(step.ToJson(), isByte: true);
+            Until(() => Simulation.Simulator.Instance.isPlay);
+            Assert.Equal((-2f, -3f), (Piece("p2_1").transform.localPosition.x, Piece("p2_1").transform.localPosition.y));
+            Until(() => !Simulation.Simulator.Instance.isPlay);
+            Assert.Equal((-1f, -1f), (Piece("p2_1").transform.localPosition.x, Piece("p2_1").transform.localPosition.y));
         }
 
         [Fact]

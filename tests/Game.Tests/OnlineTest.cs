@@ -165,15 +165,18 @@ namespace Game.Tests
             return found;
         }
 
-        // Sends actions in the game's text form as one relay packet; a number given again repeats that packet.
-        public void Send(string actions, int packet = -1)
+        // Sends actions in the game's text form as one relay packet; a number given again repeats that packet. With
+        // isByte the text is a command's JSON, sent as bytes.
+        public void Send(string actions, int packet = -1, bool isByte = false)
         {
             var data = new SFSObject();
             data.PutBool("isData", true);
             data.PutInt("id", packet < 0 ? number : packet);
             data.PutInt("number", packet < 0 ? number++ : packet);
-            data.PutBool("isByte", false);
-            data.PutUtfString("data", streaming.ConvertByteDataToString(LzfCodec.Compress(Encoding.UTF8.GetBytes(actions))));
+            data.PutBool("isByte", isByte);
+            var bytes = LzfCodec.Compress(Encoding.UTF8.GetBytes(actions));
+            if (isByte) data.PutByteArray("data", new ByteArray(bytes));
+            else data.PutUtfString("data", streaming.ConvertByteDataToString(bytes));
             fox.Send(new ExtensionRequest("update", data, fox.JoinedRooms[0]));
         }
 
