@@ -15,6 +15,16 @@ public class ads : MonoBehaviour
     public static int counterAD;
     public static bool innap;
     public static float timeToShow;
+    public static ad_service ad;
+
+    public static void hide_smart()
+    {
+        ad.HideSmart();
+    }
+    public static void show_inter()
+    {
+        ad.ShowInter();
+    }
 
 
 
@@ -65,8 +75,8 @@ public class ads : MonoBehaviour
 
         if (adMob > 3)
         {
-            ShowAdForceUnity();
             adMob = 0;
+            ShowAdForceUnity();
         }
         // With maxCounter 1, counter wraps between 0 and 1 around each call.
         if (counter <= 0)

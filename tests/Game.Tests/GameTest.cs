@@ -14,7 +14,7 @@ namespace Game.Tests
         protected GameTest()
         {
             EngineLoop.Reset();
-            foreach (var type in new[] { typeof(mt), typeof(GameClient), typeof(GameSettings), typeof(streaming), typeof(Prefs), typeof(Chat), typeof(PhotoCache), typeof(ads), typeof(PreloaderPanel), typeof(tutorial), typeof(Simulation.Simulator),
+            foreach (var type in new[] { typeof(mt), typeof(GameClient), typeof(GameSettings), typeof(streaming), typeof(Prefs), typeof(Chat), typeof(PhotoCache), typeof(ads), typeof(PreloaderPanel), typeof(tutorial), typeof(Simulation.Simulator), typeof(UnityEngine.Advertisements.Advertisement),
                 typeof(com.playGenesis.VkUnityPlugin.VkApi), typeof(SPFacebook) })
                 Fresh(type);
             GooglePlayRTM.invitationUIResult = AdroidActivityResultCodes.RESULT_CANCELED;
