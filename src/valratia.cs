@@ -9,6 +9,12 @@ public class valratia : MonoBehaviour
     public SpriteRenderer button;
     public Sprite spriteExit;
 
+    // PreloaderPanel finds the panel once, so it stays across scenes.
+    void Awake()
+    {
+        DontDestroyOnLoad(gameObject);
+    }
+
     void Start()
     {
         LoadConfig();

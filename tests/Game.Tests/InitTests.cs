@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Http;
 using UnityEngine;
 using Xunit;
 
@@ -11,10 +9,6 @@ namespace Game.Tests
     public class InitTests : OnlineTest
     {
         static controller Controller => UnityEngine.Object.FindObjectOfType<controller>();
-
-        // PreloaderPanel finds its object when it is first used, as in a new run once the scene is built.
-        static void PreloaderFindsItsPanel() =>
-            typeof(PreloaderPanel).GetField("P", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, GameObject.Find("ValraTia"));
 
         static void LoadInit()
         {
@@ -31,15 +25,6 @@ namespace Game.Tests
             try { run(); }
             finally { Console.SetOut(was); }
             return log.ToString();
-        }
-
-        // The version check's host, reached through the proxy, answers version.
-        static void WithVersion(string version, Action run)
-        {
-            var kept = HttpClient.DefaultProxy;
-            HttpClient.DefaultProxy = new WebProxy(Serve(System.Text.Encoding.ASCII.GetBytes(version)));
-            try { run(); }
-            finally { HttpClient.DefaultProxy = kept; }
         }
 
         [Fact]

@@ -68,6 +68,22 @@ namespace Game.Tests
 
         protected static byte[] Png(int width, int height) => new Texture2D(width, height).EncodeToPNG();
 
+        // PreloaderPanel finds its object when it is first used, as in a new run once the scene is built.
+        protected static void PreloaderFindsItsPanel() =>
+            typeof(PreloaderPanel).GetField("P", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, GameObject.Find("ValraTia"));
+
+        // The version check's host, reached through the proxy, answers version; null: the proxy refuses.
+        protected static void WithVersion(string version, Action run)
+        {
+            var kept = System.Net.Http.HttpClient.DefaultProxy;
+            System.Net.Http.HttpClient.DefaultProxy = new WebProxy(version == null ? "http://127.0.0.1:1/" : Serve(Encoding.ASCII.GetBytes(version)));
+            try { run(); }
+            finally { System.Net.Http.HttpClient.DefaultProxy = kept; }
+        }
+
+        // The GETs answered by the servers of Serve.
+        protected static int served;
+
         // A local web server that answers every GET with body; its address.
         protected static string Serve(byte[] body)
         {
@@ -75,13 +91,14 @@ namespace Game.Tests
             web.Start();
             Task.Run(() =>
             {
-                for (int served = 0; served < 5; served++)
+                for (int answers = 0; answers < 5; answers++)
                 {
                     using var browser = web.AcceptTcpClient();
                     var stream = browser.GetStream();
                     stream.ReadAtLeast(new byte[4096], 1, false);
                     stream.Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n"));
                     stream.Write(body);
+                    System.Threading.Interlocked.Increment(ref served);
                 }
                 web.Stop();
             });
