@@ -15,8 +15,6 @@ public class Prefs
 
     public static bool GetBool(string key) { return PlayerPrefs.GetInt(key) == 1; }
     public static int GetInt(string key) { return PlayerPrefs.GetInt(key); }
-    public static float GetFloat(string key) { return PlayerPrefs.GetFloat(key); }
-    public static string GetString(string key) { return PlayerPrefs.GetString(key); }
 
     public static void SetBool(string key, bool value, bool fromServer = false)
     {
