@@ -49,7 +49,7 @@ namespace Game.Tests
         {
             EngineLoop.Scenes["logo"] = () => { };
             PlayerPrefs.SetInt("isFirstLaunch", 1);
-            WithVersion("1", () =>
+            Proxied("1", () =>
             {
                 LoadInit();
                 Until(() => Controller.isOnline);
@@ -61,7 +61,7 @@ namespace Game.Tests
             Assert.Equal("logo", Application.loadedLevelName);
 
             MessageDialog dialog = null;
-            WithVersion("7", () =>
+            Proxied("7", () =>
             {
                 LoadInit();
                 Until(() => (dialog = UnityEngine.Object.FindObjectOfType<MessageDialog>()) != null);
@@ -71,7 +71,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "market://details?id=minihockey" }, EngineLoop.OpenedURLs);
             Assert.Equal("init", Application.loadedLevelName);
 
-            WithVersion("7", () =>
+            Proxied("7", () =>
             {
                 LoadInit();
                 Until(() => (dialog = UnityEngine.Object.FindObjectOfType<MessageDialog>()) != null);
@@ -114,7 +114,7 @@ namespace Game.Tests
             string[] files = { WriteBeside("splash1.jpg", Png(4, 4)), WriteBeside("splash2.jpg", Png(6, 6)) };
             try
             {
-                WithVersion("1", () =>
+                Proxied("1", () =>
                 {
                     Application.LoadLevel("init");
                     EngineLoop.Frame();

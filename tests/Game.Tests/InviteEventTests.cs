@@ -31,7 +31,7 @@ namespace Game.Tests
             invites.dialog.yes.transform.parent = invites.dialog.no.transform.parent = invites.dialog.transform;
             go.SetActive(true);
             int answered = served;
-            WithVersion(version, () =>
+            Proxied(version, () =>
             {
                 EngineLoop.Frame();
                 Until(() => version == null || served > answered);

@@ -1,9 +1,4 @@
 using System.Linq;
-using System.Net;
-using System.Net.Http;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
 using Sfs2X.Core;
 using Sfs2X.Entities.Data;
 using UnityEngine;
@@ -274,32 +269,15 @@ namespace Game.Tests
         public void VkLevelFeedGoesToItsAddress()
         {
             NewClient(connect: false);
-            var proxy = new TcpListener(IPAddress.Loopback, 0);
-            proxy.Start();
-            var asked = Task.Run(() =>
+            com.playGenesis.VkUnityPlugin.VkApi.currentToken.user_id = "42";
+            GameSettings.level_exp = 3;
+            int answered = served;
+            Proxied("ok", () =>
             {
-                using var browser = proxy.AcceptTcpClient();
-                var stream = browser.GetStream();
-                var request = new byte[4096];
-                int n = stream.Read(request, 0, request.Length);
-                stream.Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 2\r\nConnection: close\r\n\r\nok"));
-                return Encoding.ASCII.GetString(request, 0, n);
-            });
-            var kept = HttpClient.DefaultProxy;
-            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)proxy.LocalEndpoint).Port);
-            try
-            {
-                com.playGenesis.VkUnityPlugin.VkApi.currentToken.user_id = "42";
-                GameSettings.level_exp = 3;
                 client.StartCoroutine(client.vkLevelLenta());
-                Assert.True(asked.Wait(5000));
-                Assert.StartsWith("GET http://203.0.113.4/vkfootball.php?user_id=42&level=3 HTTP/1.1", asked.Result);
-            }
-            finally
-            {
-                HttpClient.DefaultProxy = kept;
-                proxy.Stop();
-            }
+                Until(() => served > answered);
+            });
+            Assert.Contains("GET http://203.0.113.4/vkfootball.php?user_id=42&level=3 HTTP/1.1", requests);
         }
     }
 }

@@ -72,17 +72,18 @@ namespace Game.Tests
         protected static void PreloaderFindsItsPanel() =>
             typeof(PreloaderPanel).GetField("P", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, GameObject.Find("ValraTia"));
 
-        // The version check's host, reached through the proxy, answers version; null: the proxy refuses.
-        protected static void WithVersion(string version, Action run)
+        // The code's fixed hosts, reached through the proxy, answer body; null: the proxy refuses.
+        protected static void Proxied(string body, Action run)
         {
             var kept = System.Net.Http.HttpClient.DefaultProxy;
-            System.Net.Http.HttpClient.DefaultProxy = new WebProxy(version == null ? "http://127.0.0.1:1/" : Serve(Encoding.ASCII.GetBytes(version)));
+            System.Net.Http.HttpClient.DefaultProxy = new WebProxy(body == null ? "http://127.0.0.1:1/" : Serve(Encoding.ASCII.GetBytes(body)));
             try { run(); }
             finally { System.Net.Http.HttpClient.DefaultProxy = kept; }
         }
 
-        // The GETs answered by the servers of Serve.
+        // The GETs answered by the servers of Serve, and their request lines.
         protected static int served;
+        protected static readonly System.Collections.Concurrent.ConcurrentQueue<string> requests = new System.Collections.Concurrent.ConcurrentQueue<string>();
 
         // A local web server that answers every GET with body; its address.
         protected static string Serve(byte[] body)
@@ -95,7 +96,9 @@ namespace Game.Tests
                 {
                     using var browser = web.AcceptTcpClient();
                     var stream = browser.GetStream();
-                    stream.ReadAtLeast(new byte[4096], 1, false);
+                    var request = new byte[4096];
+                    int read = stream.ReadAtLeast(request, 1, false);
+                    requests.Enqueue(Encoding.ASCII.GetString(request, 0, read).Split('\r')[0]);
                     stream.Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n"));
                     stream.Write(body);
                     System.Threading.Interlocked.Increment(ref served);
