@@ -4,7 +4,7 @@ using UnityEngine;
 /// The game state of the earlier (Google Play) version, shared by its menus and match screens.
 /// </summary>
 public static class mt {
-	public static int money;
+	public static int money = PlayerPrefs.GetInt("money");
 	public static bool sound;
 	public static bool music;
 	public static bool offline;
