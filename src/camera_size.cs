@@ -21,21 +21,21 @@ public class camera_size : MonoBehaviour
         float k = (float)Screen.width / (float)Screen.height;
         if (k >= 1.68f)
         {
-            camera.orthographicSize = mult * k * p1;
+            GetComponent<Camera>().orthographicSize = mult * k * p1;
 
         }
         if (k < 1.68f)
         {
-            camera.orthographicSize = mult * k * p2;
+            GetComponent<Camera>().orthographicSize = mult * k * p2;
 
         }
         if (k < 1.51f)
         {
-            camera.orthographicSize = mult * k * p3;
+            GetComponent<Camera>().orthographicSize = mult * k * p3;
         }
         if (k < 1.35f)
         {
-            camera.orthographicSize = mult * k * p4;
+            GetComponent<Camera>().orthographicSize = mult * k * p4;
         }
     }
 }

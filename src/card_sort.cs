@@ -140,8 +140,8 @@ if(money != null) {
 
 				}
 			
-			// Resynchronises curX with the first card so clamping follows the actual row position.
-			curX = cards[0].transform.localPosition.x;
+			// Resynchronises curX with the first card, less its 0.3 start, so clamping follows the actual row position.
+			curX = cards[0].transform.localPosition.x - 0.3f;
 			old_mp = mp;
 
 		}

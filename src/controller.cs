@@ -92,9 +92,9 @@ public class controller : MonoBehaviour {
 	IEnumerator chekversion(){
 		WWW www = new WWW("http://updates.example/promotion/version.txt"); 
 		yield return www;
-		if(string.IsNullOrEmpty(www.error)){
-			// A response body that is not an integer throws here and ends the check.
-			if(int.Parse(www.text)>version){
+		int serverVersion;
+		if(string.IsNullOrEmpty(www.error) && int.TryParse(www.text, out serverVersion)){
+			if(serverVersion>version){
 				// For a newer server version, the game stays in this scene until the dialog answer
 				// loads the next one.
 				GameObject o = Instantiate(Resources.Load("yesno"),Vector3.zero,Quaternion.identity) as GameObject;
@@ -109,7 +109,7 @@ public class controller : MonoBehaviour {
 			}else isOnline=true;
 		}
 		else{
-			// If the server cannot be reached, the game goes straight on to offline play.
+			// If the server cannot be reached or gives no version, the game goes straight on to offline play.
 			GameSettings.online=false;
 			isOnline=false;
 			GameSettings.old_version=true;

@@ -183,10 +183,10 @@ mt.CurrentPlayer = mt.eCurrentPlayer.blue;
    WWW www = new WWW("http://updates.example/promotion/version.txt");
         yield return www;
 
-  if(www.error == null) {
-  // Any published version different from the local one counts as an update, older or newer; a
-  // non-numeric reply makes int.Parse throw.
-  if(int.Parse(www.text) != version && !mt.offline)  {
+  int serverVersion;
+  if(www.error == null && int.TryParse(www.text, out serverVersion)) {
+  // Any published version different from the local one counts as an update, older or newer.
+  if(serverVersion != version && !mt.offline)  {
 
     AndroidDialog dialog = AndroidDialog.Create("Update", "The new version is available", "Update", "Offline");
        dialog.OnComplete += OnInvDialogComplete;
@@ -197,7 +197,7 @@ mt.CurrentPlayer = mt.eCurrentPlayer.blue;
       }
  } else {
 
-  // A failed download marks the game offline, and warns only if it was online before.
+  // A failed download or a reply that is no version marks the game offline, and warns only if it was online before.
   if(!mt.offline) {
   AndroidMessage mes = AndroidMessage.Create("Internet", "No Internet connection","Offline");
    mt.offline = true;

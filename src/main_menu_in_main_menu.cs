@@ -20,12 +20,14 @@ public class main_menu_in_main_menu : MonoBehaviour {
          // Missing keys read as 0, so on a fresh install both settings load as off.
          if (PlayerPrefs.GetInt("music") == 1) { mt.music = true; } else { mt.music = false; }
          if (PlayerPrefs.GetInt("sound") == 1) { mt.sound = true; } else { mt.sound = false; }
-         // A first_run value of 0 means first launch: sound and music are switched on in memory
+         // A first_run value of 0 means first launch: sound and music are switched on and stored,
          // and 250 coins are stored under money.
          if (PlayerPrefs.GetInt("first_run") == 0) {
              PlayerPrefs.SetInt("first_run", 1);
              mt.sound = true;
              mt.music = true;
+             PlayerPrefs.SetInt("sound", 1);
+             PlayerPrefs.SetInt("music", 1);
              mt.money = 250;
              PlayerPrefs.SetInt("money", mt.money);
          }

@@ -12,10 +12,8 @@ public class play_sound : MonoBehaviour {
 		offset_time = Time.time + offset_time;
 		if (loop) {
 			gameObject.AddComponent<AudioSource>().clip = aclip;
-			}
-		// Needs an AudioSource already present when loop is false, or GetComponent returns null
-		// here.
 		GetComponent<AudioSource>().loop = true;
+			}
 	}
 	
 	// Update is called once per frame

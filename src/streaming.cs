@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.Text;
+using System.Globalization;
 using GameState;
 using System.Linq;
 using Simulation;
@@ -520,7 +521,7 @@ public class streaming : MonoBehaviour
             string s = "";
 
             foreach (var i in lst)
-                s += i.Key + ":" + i.Value.x + ":" + i.Value.y + ":";
+                s += i.Key + ":" + i.Value.x.ToString(CultureInfo.InvariantCulture) + ":" + i.Value.y.ToString(CultureInfo.InvariantCulture) + ":";
 
             s += "init:" + isInit + ":";
 
@@ -540,9 +541,9 @@ public class streaming : MonoBehaviour
             }
 
             string s = string.Empty;
-            s += id + ":" + force.x + ":" + force.y + ":";
+            s += id + ":" + force.x.ToString(CultureInfo.InvariantCulture) + ":" + force.y.ToString(CultureInfo.InvariantCulture) + ":";
             foreach (var i in lst)
-                s += i.Key + ":" + i.Value.x + ":" + i.Value.y + ":";
+                s += i.Key + ":" + i.Value.x.ToString(CultureInfo.InvariantCulture) + ":" + i.Value.y.ToString(CultureInfo.InvariantCulture) + ":";
 
             AddActionMacro("setKick:" + lst.Count + ":" + s);
         }
@@ -558,10 +559,10 @@ public class streaming : MonoBehaviour
 
         string s = string.Empty;
         for(int i = 0; i < ids.Length; i++)
-            s += ids[i] + ":" + forces[i].x + ":" + forces[i].y + ":";
+            s += ids[i] + ":" + forces[i].x.ToString(CultureInfo.InvariantCulture) + ":" + forces[i].y.ToString(CultureInfo.InvariantCulture) + ":";
 
         foreach (var i in lst)
-            s += i.Key + ":" + i.Value.x + ":" + i.Value.y + ":";
+            s += i.Key + ":" + i.Value.x.ToString(CultureInfo.InvariantCulture) + ":" + i.Value.y.ToString(CultureInfo.InvariantCulture) + ":";
 
         AddActionMacro("setKicks:" + lst.Count + ":" + s);
 
@@ -580,7 +581,7 @@ public class streaming : MonoBehaviour
             string s = string.Empty;
             s += isForce + ":";
             foreach (var i in lst)
-                s += i.Key + ":" + i.Value.x + ":" + i.Value.y + ":";
+                s += i.Key + ":" + i.Value.x.ToString(CultureInfo.InvariantCulture) + ":" + i.Value.y.ToString(CultureInfo.InvariantCulture) + ":";
 
             AddActionMacro("setEndTurn:" + lst.Count + ":" + s);
         }
@@ -600,33 +601,33 @@ public class streaming : MonoBehaviour
                 sb.Append(i.type+";");
                 if(i.type == etype.kick)
                 {
-                    sb.Append(i.vec.x+";");
-                    sb.Append(i.vec.y + ";");
-                    sb.Append(i.pos.x + ";");
-                    sb.Append(i.pos.y + ";");
+                    sb.Append(i.vec.x.ToString(CultureInfo.InvariantCulture)+";");
+                    sb.Append(i.vec.y.ToString(CultureInfo.InvariantCulture) + ";");
+                    sb.Append(i.pos.x.ToString(CultureInfo.InvariantCulture) + ";");
+                    sb.Append(i.pos.y.ToString(CultureInfo.InvariantCulture) + ";");
                     sb.Append(i.TargetId + ";");
                 } 
                 if(i.type == etype.velocity)
                 {
-                    sb.Append(i.vec.x + ";");
-                    sb.Append(i.vec.y + ";");
-                    sb.Append(i.pos.x + ";");
-                    sb.Append(i.pos.y + ";");
+                    sb.Append(i.vec.x.ToString(CultureInfo.InvariantCulture) + ";");
+                    sb.Append(i.vec.y.ToString(CultureInfo.InvariantCulture) + ";");
+                    sb.Append(i.pos.x.ToString(CultureInfo.InvariantCulture) + ";");
+                    sb.Append(i.pos.y.ToString(CultureInfo.InvariantCulture) + ";");
                     sb.Append(i.TargetId + ";");
                     sb.Append(i.isForce + ";");
                 }
                 if (i.type == etype.arrow)
                 {
-                    sb.Append(i.vec.x + ";");
-                    sb.Append(i.vec.y + ";");
-                    sb.Append(i.pos.x + ";");
-                    sb.Append(i.pos.y + ";");
+                    sb.Append(i.vec.x.ToString(CultureInfo.InvariantCulture) + ";");
+                    sb.Append(i.vec.y.ToString(CultureInfo.InvariantCulture) + ";");
+                    sb.Append(i.pos.x.ToString(CultureInfo.InvariantCulture) + ";");
+                    sb.Append(i.pos.y.ToString(CultureInfo.InvariantCulture) + ";");
                     sb.Append(i.TargetId + ";");
                 }
                 if (i.type == etype.teleport)
                 {
-                    sb.Append(i.pos.x + ";");
-                    sb.Append(i.pos.y + ";");
+                    sb.Append(i.pos.x.ToString(CultureInfo.InvariantCulture) + ";");
+                    sb.Append(i.pos.y.ToString(CultureInfo.InvariantCulture) + ";");
                     sb.Append(i.TargetId + ";");
                 }
                 if (i.type == etype.goal)
@@ -662,7 +663,7 @@ public class streaming : MonoBehaviour
                     sb.Append(GameSettings.user1.accuracy + ";");
                     sb.Append(GameSettings.user1.time + ";");
                 }
-                sb.Append(i.time + ";");
+                sb.Append(i.time.ToString(CultureInfo.InvariantCulture) + ";");
             }
 
         if (sb.Length > 0)
@@ -912,7 +913,7 @@ public class streaming : MonoBehaviour
 
                     }
 
-                        snulltime = float.Parse(s[i + 18]);
+                        snulltime = float.Parse(s[i + 18], CultureInfo.InvariantCulture);
                         nulltime = Time.time;
                         lagtime = snulltime - nulltime;
 
@@ -1007,27 +1008,27 @@ public class streaming : MonoBehaviour
 
                 if (s[i + 1] == etype.kick.ToString() && HasFields(s, i, 8))
                 {
-                    Vector2 vec = new Vector2(float.Parse(s[i + 2]), float.Parse(s[i + 3])) * -1;
-                    Vector2 pos = new Vector2(float.Parse(s[i + 4]), float.Parse(s[i + 5])) * -1;
+                    Vector2 vec = new Vector2(float.Parse(s[i + 2], CultureInfo.InvariantCulture), float.Parse(s[i + 3], CultureInfo.InvariantCulture)) * -1;
+                    Vector2 pos = new Vector2(float.Parse(s[i + 4], CultureInfo.InvariantCulture), float.Parse(s[i + 5], CultureInfo.InvariantCulture)) * -1;
                     string id = s[i + 6];
-                    float ctime = nulltime + float.Parse(s[i + 7]) - snulltime + buffer_time;
+                    float ctime = nulltime + float.Parse(s[i + 7], CultureInfo.InvariantCulture) - snulltime + buffer_time;
                     lt = ctime;
                     AddActionIDStreem(id, id_stream.eaction.kick, pos, vec, ctime);
 
                 }
                 if (s[i + 1] == etype.velocity.ToString() && HasFields(s, i, 9))
                 {
-                    Vector2 vec = new Vector2(float.Parse(s[i + 2]), float.Parse(s[i + 3])) * -1;
-                    Vector2 pos = new Vector2(float.Parse(s[i + 4]), float.Parse(s[i + 5])) * -1;
+                    Vector2 vec = new Vector2(float.Parse(s[i + 2], CultureInfo.InvariantCulture), float.Parse(s[i + 3], CultureInfo.InvariantCulture)) * -1;
+                    Vector2 pos = new Vector2(float.Parse(s[i + 4], CultureInfo.InvariantCulture), float.Parse(s[i + 5], CultureInfo.InvariantCulture)) * -1;
                     string id = s[i + 6];
                     bool isForce = bool.Parse(s[i + 7]);
-                    float ctime = nulltime + float.Parse(s[i + 8]) - snulltime + buffer_time;
+                    float ctime = nulltime + float.Parse(s[i + 8], CultureInfo.InvariantCulture) - snulltime + buffer_time;
                     lt = ctime;
 
                     AddActionIDStreem(id, id_stream.eaction.velocity, pos, vec, ctime,isForce);
 
                     //Неожиданное отключение игрока
-                    if (Mathf.Abs(lagtime - (float.Parse(s[i + 8]) - Time.time)) > 1)
+                    if (Mathf.Abs(lagtime - (float.Parse(s[i + 8], CultureInfo.InvariantCulture) - Time.time)) > 1)
                     {
                         if (!wifiError.activeSelf)
                         {
@@ -1046,10 +1047,10 @@ public class streaming : MonoBehaviour
 
                 if (s[i + 1] == etype.arrow.ToString() && HasFields(s, i, 8))
                 {
-                    Vector2 size = new Vector2(float.Parse(s[i + 2]), float.Parse(s[i + 3]));
-                    Vector2 rot = new Vector2(float.Parse(s[i + 4]), float.Parse(s[i + 5])) * -1;
+                    Vector2 size = new Vector2(float.Parse(s[i + 2], CultureInfo.InvariantCulture), float.Parse(s[i + 3], CultureInfo.InvariantCulture));
+                    Vector2 rot = new Vector2(float.Parse(s[i + 4], CultureInfo.InvariantCulture), float.Parse(s[i + 5], CultureInfo.InvariantCulture)) * -1;
                     string id = s[i + 6];
-                    float ctime = nulltime + float.Parse(s[i + 7]) - snulltime + buffer_time;
+                    float ctime = nulltime + float.Parse(s[i + 7], CultureInfo.InvariantCulture) - snulltime + buffer_time;
                     lt = ctime;
                     AddActionIDStreem(id, id_stream.eaction.arrow, rot, size, ctime);
 
@@ -1057,10 +1058,10 @@ public class streaming : MonoBehaviour
 
                 if (s[i + 1] == etype.teleport.ToString() && HasFields(s, i, 6))
                 {
-                    Vector2 pos = new Vector2(float.Parse(s[i + 2]), float.Parse(s[i + 3]));
+                    Vector2 pos = new Vector2(float.Parse(s[i + 2], CultureInfo.InvariantCulture), float.Parse(s[i + 3], CultureInfo.InvariantCulture));
                     Vector2 rot = Vector2.zero * -1;
                     string id = s[i + 4];
-                    float ctime = nulltime + float.Parse(s[i + 5]) - snulltime + buffer_time;
+                    float ctime = nulltime + float.Parse(s[i + 5], CultureInfo.InvariantCulture) - snulltime + buffer_time;
                     lt = ctime;
                     AddActionIDStreem(id, id_stream.eaction.teleport, pos, rot, ctime);
 
@@ -1075,7 +1076,7 @@ public class streaming : MonoBehaviour
                         pl = GameSettings.eplayer.player1;
 
                     int score = int.Parse(s[i + 3]);
-                    float ctime = nulltime + float.Parse(s[i + 4]) - snulltime + buffer_time;
+                    float ctime = nulltime + float.Parse(s[i + 4], CultureInfo.InvariantCulture) - snulltime + buffer_time;
                     lt = ctime;
                     AddGoal(pl, score, ctime);
 
@@ -1089,7 +1090,7 @@ public class streaming : MonoBehaviour
                         pl = GameSettings.eplayer.player1;
 
                     bool isForce = bool.Parse(s[i + 3]);
-                    float ctime = nulltime + float.Parse(s[i + 4]) - snulltime + buffer_time;
+                    float ctime = nulltime + float.Parse(s[i + 4], CultureInfo.InvariantCulture) - snulltime + buffer_time;
                     lt = ctime;
 
 
@@ -1097,13 +1098,13 @@ public class streaming : MonoBehaviour
 
                     AddEndTurn(ctime,pl,isForce);
                     //Накладка
-                    if (Mathf.Abs(lagtime - (float.Parse(s[i + 4]) - Time.time)) > 1)
+                    if (Mathf.Abs(lagtime - (float.Parse(s[i + 4], CultureInfo.InvariantCulture) - Time.time)) > 1)
                     {
                         print("--");
-                        print("Lag: " + (lagtime - (float.Parse(s[i + 4]) - Time.time)));
+                        print("Lag: " + (lagtime - (float.Parse(s[i + 4], CultureInfo.InvariantCulture) - Time.time)));
                         print("--");
                         
-                        snulltime = float.Parse(s[i + 4]);
+                        snulltime = float.Parse(s[i + 4], CultureInfo.InvariantCulture);
                         nulltime = Time.time;
                         lagtime = snulltime - nulltime;
                     }
@@ -1203,8 +1204,8 @@ public class streaming : MonoBehaviour
                             for (int p = 0; p < num && HasFields(macro, mc + 2 + p, 3); p+=3)
                             {
                                 string id = macro[mc + 2 + p];
-                                float x = float.Parse(macro[mc + 3 + p]);
-                                float y = float.Parse(macro[mc + 4 + p]);
+                                float x = float.Parse(macro[mc + 3 + p], CultureInfo.InvariantCulture);
+                                float y = float.Parse(macro[mc + 4 + p], CultureInfo.InvariantCulture);
                                 Vector2 pos = new Vector2(x, y) * -1;
                                
                                 foreach (id_stream piece in GameSettings.mscript.gos)
@@ -1220,14 +1221,14 @@ public class streaming : MonoBehaviour
                         {
                             int num = int.Parse(macro[mc + 1])*3;
                             string idKick = macro[mc + 2];
-                            float kx = float.Parse(macro[mc + 3]);
-                            float ky = float.Parse(macro[mc + 4]);
+                            float kx = float.Parse(macro[mc + 3], CultureInfo.InvariantCulture);
+                            float ky = float.Parse(macro[mc + 4], CultureInfo.InvariantCulture);
                             for (int p = 0; p < num && HasFields(macro, mc + 5 + p, 3); p+=3)
                             {
 
                                 string id = macro[mc + 5 + p];
-                                float x = float.Parse(macro[mc + 6 + p]);
-                                float y = float.Parse(macro[mc + 7 + p]);
+                                float x = float.Parse(macro[mc + 6 + p], CultureInfo.InvariantCulture);
+                                float y = float.Parse(macro[mc + 7 + p], CultureInfo.InvariantCulture);
 
                                 Vector2 pos = new Vector2(x, y) * -1;
                                 pos = Vector2Helper.Round(pos, 4);
@@ -1249,19 +1250,19 @@ public class streaming : MonoBehaviour
                         {
                             int num = int.Parse(macro[mc + 1]) * 3;
                             string idKick = macro[mc + 2];
-                            float kx = float.Parse(macro[mc + 3]);
-                            float ky = float.Parse(macro[mc + 4]);
+                            float kx = float.Parse(macro[mc + 3], CultureInfo.InvariantCulture);
+                            float ky = float.Parse(macro[mc + 4], CultureInfo.InvariantCulture);
 
                             string sidKick = macro[mc + 5];
-                            float skx = float.Parse(macro[mc + 6]);
-                            float sky = float.Parse(macro[mc + 7]);
+                            float skx = float.Parse(macro[mc + 6], CultureInfo.InvariantCulture);
+                            float sky = float.Parse(macro[mc + 7], CultureInfo.InvariantCulture);
 
                             for (int p = 0; p < num && HasFields(macro, mc + 8 + p, 3); p += 3)
                             {
                                 
                                 string id = macro[mc + 8 + p];
-                                float x = float.Parse(macro[mc + 9 + p]);
-                                float y = float.Parse(macro[mc + 10 + p]);
+                                float x = float.Parse(macro[mc + 9 + p], CultureInfo.InvariantCulture);
+                                float y = float.Parse(macro[mc + 10 + p], CultureInfo.InvariantCulture);
 
                                 Vector2 pos = new Vector2(x, y) * -1;
                                 pos = Vector2Helper.Round(pos, 4);
@@ -1294,8 +1295,8 @@ public class streaming : MonoBehaviour
                             {
                                 
                                 string id = macro[mc + 3 + p];
-                                float x = float.Parse(macro[mc + 4 + p]);
-                                float y = float.Parse(macro[mc + 5 + p]);
+                                float x = float.Parse(macro[mc + 4 + p], CultureInfo.InvariantCulture);
+                                float y = float.Parse(macro[mc + 5 + p], CultureInfo.InvariantCulture);
 
                                 Vector2 pos = new Vector2(x, y) * -1;
 

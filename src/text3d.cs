@@ -6,7 +6,7 @@ public class text3d : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
         // With ExecuteInEditMode this sorting layer also applies in the editor.
-        GetComponent<TextMesh>().renderer.sortingLayerName = layer;
+        GetComponent<TextMesh>().GetComponent<Renderer>().sortingLayerName = layer;
 	}
 	
 	// Update is called once per frame

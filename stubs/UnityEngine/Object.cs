@@ -91,9 +91,6 @@ namespace UnityEngine
         public string tag => gameObject.tag;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        // Unity 4 shortcuts.
-        public Camera camera => GetComponent<Camera>();
-        public Renderer renderer => GetComponent<Renderer>();
         internal virtual void Added() { }
     }
 

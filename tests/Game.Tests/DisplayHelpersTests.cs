@@ -98,7 +98,7 @@ namespace Game.Tests
             var text = mesh.gameObject.AddComponent<text3d>();
             text.layer = "UI";
             EngineLoop.Frame();
-            Assert.Equal("UI", mesh.renderer.sortingLayerName);
+            Assert.Equal("UI", mesh.GetComponent<Renderer>().sortingLayerName);
         }
 
         [Fact]

@@ -79,6 +79,13 @@ namespace Game.Tests
             Tap(dialog.no);
             Assert.Equal("logo", Application.loadedLevelName);
             Assert.True(GameSettings.old_version && !GameSettings.online);
+
+            // An answer that is no version goes on offline, as no answer does.
+            Proxied("<html></html>", () =>
+            {
+                LoadInit();
+                Until(() => Application.loadedLevelName == "logo");
+            });
         }
 
         [Theory]

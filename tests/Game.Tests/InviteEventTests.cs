@@ -138,6 +138,11 @@ namespace Game.Tests
             Assert.Equal(("Internet", "No Internet connection", "Offline"), (message.title, message.message, message.ok));
             Assert.True(mt.offline);
             Object.Destroy(message.gameObject);
+            Object.Destroy(events.gameObject);
+            mt.offline = false;
+            Events("<html></html>");
+            Assert.True(mt.offline);
+            Object.Destroy(Object.FindObjectOfType<AndroidMessage>().gameObject);
             GooglePlayConnection.signedIn = false;
             Events(null);
             EngineLoop.Run(1);

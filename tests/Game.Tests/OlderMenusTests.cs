@@ -20,7 +20,7 @@ namespace Game.Tests
             menu.disable_sound = new GameObject("sound off");
             EngineLoop.Frame();
             Assert.True(mt.music && mt.sound);
-            Assert.Equal(250, PlayerPrefs.GetInt("money"));
+            Assert.Equal((250, 1, 1), (PlayerPrefs.GetInt("money"), PlayerPrefs.GetInt("music"), PlayerPrefs.GetInt("sound")));
             Assert.False(menu.disable_music.activeSelf || menu.disable_sound.activeSelf);
 
             Tap(menu.music);
@@ -137,6 +137,11 @@ namespace Game.Tests
 
             EngineLoop.Press(Vector3.zero);
             EngineLoop.Frame();
+            EngineLoop.Press(new Vector3(-0.1f, 0, 0));
+            EngineLoop.Frame();
+            EngineLoop.Press(new Vector3(-0.2f, 0, 0));
+            EngineLoop.Frame();
+            Assert.Equal(0.1f, FirstCardX(list), 4);
             EngineLoop.Press(new Vector3(-1, 0, 0));
             EngineLoop.Frame();
             Assert.Equal(-0.7f, FirstCardX(list), 4);
@@ -205,7 +210,6 @@ namespace Game.Tests
         public void PlaySoundPlaysOnceAfterItsDelay()
         {
             var once = Make<play_sound>();
-            once.gameObject.AddComponent<AudioSource>();
             (once.aclip, once.offset_time) = (new AudioClip(), 0.3f);
             var looped = Make<play_sound>();
             (looped.aclip, looped.offset_time, looped.loop) = (new AudioClip(), 0.3f, true);
@@ -215,6 +219,7 @@ namespace Game.Tests
             EngineLoop.Run(0.3f);
             Assert.Equal(new[] { once.aclip, looped.aclip }, EngineLoop.Played);
             Assert.True(looped.GetComponent<AudioSource>().loop);
+            Assert.Empty(EngineLoop.Errors);
 
             EngineLoop.Played.Clear();
             mt.sound = false;

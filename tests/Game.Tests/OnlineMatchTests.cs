@@ -89,6 +89,8 @@ namespace Game.Tests
         [Fact]
         public void RelayCarriesActionsBothWays()
         {
+            // On a device that writes decimals with a comma the relay text still has points.
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("ru-RU");
             RandomRoom();
             Handshake(-1000);
             Assert.Equal(GameSettings.eplayer.player1, GameSettings.player);
