@@ -1892,5 +1892,6 @@ public class GameClient : MonoBehaviour
         WWW www = new WWW("http://203.0.113.4/vkfootball.php?user_id=" + com.playGenesis.VkUnityPlugin.VkApi.currentToken.user_id + "&level=" + GameSettings.level_exp);
         yield return www;
         print(www.text);
+        www.Dispose();
     }
 }

@@ -33,8 +33,8 @@ public void ShowSmart()
   SA_Singleton<AndroidAdMobController>.instance.SetBannersUnitID(baner);
    
  
-  // Each call creates a new banner and overwrites the stored reference; HideSmart only reaches the
-  // latest one.
+  // The first call creates the banner; later calls show it again, so HideSmart always reaches it.
+  if (banner == null)
   banner =  SA_Singleton<AndroidAdMobController>.instance.CreateAdBanner(TextAnchor.UpperCenter, GADBannerSize.SMART_BANNER);
     
    banner.Show();

@@ -674,7 +674,7 @@ public class login : MonoBehaviour
             }
         }
 
-        if (AutoLogin == "guest")
+        if (AutoLogin == "guest" && !forceGuest)
         {
             loginGuest();
         }
@@ -794,6 +794,7 @@ public class login : MonoBehaviour
         GameSettings.provider = this.prov;
 
         isSync = true;
+        maxCountPrefSync = Prefs.Instance.prefs.Count;
         text.text = Localization.get("id_synchronization");
     }
 
@@ -1156,7 +1157,7 @@ public class login : MonoBehaviour
 
         yield return www;
 
-        if (www.isDone)
+        if (string.IsNullOrEmpty(www.error))
         {
             Texture2D squareTexture = QuadTexture(www.texture);
 
@@ -1198,7 +1199,7 @@ public class login : MonoBehaviour
 
         yield return www;
 
-        if (www.isDone)
+        if (string.IsNullOrEmpty(www.error))
         {
             photo = www.texture.EncodeToPNG();
             Reg();

@@ -142,9 +142,9 @@ public class open_game : MonoBehaviour {
 						} else {
 							AndroidMessage mes = AndroidMessage.Create("Info",
 							"No connection to the Internet or you're not logged in Google account");
-                            // When offline the findmatch button does not leave the menu, but
-                            // pushed stays true, so this button does not react again.
+                            // When offline the findmatch button does not leave the menu and is re-armed.
                             CancelInvoke("load");
+                            pushed = false;
 
 						}
 

@@ -102,7 +102,7 @@ namespace UnityEngine
         }
     }
 
-    public class WWW
+    public class WWW : IDisposable
     {
         readonly Task fetch;
         byte[] data = new byte[0];
@@ -126,6 +126,8 @@ namespace UnityEngine
         // Null when the fetch went well.
         public string error { get; private set; }
         public string text => Encoding.UTF8.GetString(data);
+        // The fetch holds nothing once it is done.
+        public void Dispose() { }
         public Texture2D texture
         {
             get
