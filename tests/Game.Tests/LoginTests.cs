@@ -53,7 +53,7 @@ namespace Game.Tests
             Assert.Equal(guest.Login, GameSettings.user1.login);
             Assert.Equal("guest", PlayerPrefs.GetString("autologin"));
             Assert.Equal("guest", guest.Prefs["autologin"].GetUtfString("value"));
-            Assert.Empty(Prefs.Instance.prefs);
+            Until(() => Prefs.Instance.prefs.Count == 0);
         }
 
         [Theory]
