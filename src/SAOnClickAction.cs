@@ -1,5 +1,5 @@
 using UnityEngine;
-using LormeVel.FLE;
+using UnionAssets.FLE;
 
 abstract public class SAOnClickAction : MonoBehaviour {
 

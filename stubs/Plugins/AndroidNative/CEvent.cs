@@ -1,5 +1,5 @@
 // A plain stand-in for the event payload of Stan's Assets' event dispatcher; nothing reads it.
-namespace LormeVel.FLE
+namespace UnionAssets.FLE
 {
 	public class CEvent { }
 }

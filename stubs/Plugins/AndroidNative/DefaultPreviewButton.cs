@@ -1,7 +1,7 @@
 // A plain stand-in for Stan's Assets' DefaultPreviewButton: a click on its collider fires "click".
 using System.Collections.Generic;
 using UnityEngine;
-using LormeVel.FLE;
+using UnionAssets.FLE;
 
 public class DefaultPreviewButton : MonoBehaviour
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace  LormeVel.FLE
+namespace  UnionAssets.FLE
 {
 	/// <summary>
 	/// Handlers either take no arguments or receive a single CEvent.
