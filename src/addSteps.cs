@@ -32,11 +32,11 @@ public class addSteps : MonoBehaviour
 				// colliders overlap it.
 				RaycastHit2D[] hits = Physics2D.RaycastAll ( Camera.main.ScreenToWorldPoint (Input.mousePosition), Vector3.forward);
 
-				foreach(RaycastHit2D button1 in hits)
+				foreach(RaycastHit2D hit in hits)
 				{
-					if(button1.collider != null)
+					if(hit.collider != null)
 					{
-						if(button1.collider.gameObject == this.button)
+						if(hit.collider.gameObject == button)
 						{
 							if(Advertisement.IsReady())
 							{

@@ -202,14 +202,14 @@ public class champEnd : MonoBehaviour
                 {
                     // The result callback does nothing, so a failed report is not retried or
                     // shown.
-                    NPBinding.GameServices.ReportScoreWithID("LEADERBOARD_ID_CHAMP_1", (long)score, (bool a, string b) =>
+                    NPBinding.GameServices.ReportScoreWithID("LEADERBOARD_ID_CHAMP_1", score, (bool a, string b) =>
                     {
                         return;
                     });
                 }
                 if (id == 2)
                 {
-                    NPBinding.GameServices.ReportScoreWithID("LEADERBOARD_ID_CHAMP_2", (long)score, (bool a, string b) =>
+                    NPBinding.GameServices.ReportScoreWithID("LEADERBOARD_ID_CHAMP_2", score, (bool a, string b) =>
                     {
                         return;
                     });

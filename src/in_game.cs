@@ -22,7 +22,7 @@ public class in_game : MonoBehaviour {
             RaycastHit2D[] Hits;
             // RaycastAll handles every collider under the tap, so overlapping targets can each
             // react to one click.
-            Hits = Physics2D.RaycastAll((Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector3.forward);
+            Hits = Physics2D.RaycastAll(Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector3.forward);
                 
                 
                 foreach(RaycastHit2D hit in Hits)

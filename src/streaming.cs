@@ -920,7 +920,7 @@ public class streaming : MonoBehaviour
                         if (GameSettings.mode == gameModes.emodes.friend)
                     {
                         GameSettings.bid = 100;
-                        GameSettings.maxGoals = 3; ;
+                        GameSettings.maxGoals = 3;
                     }
                     InvokeRepeating("PingUpdate", 5, 5);
                         GameSettings.mscript.startgame = true;

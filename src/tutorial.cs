@@ -265,10 +265,8 @@ public class tutorial : MonoBehaviour {
 	}
 	public Quaternion GetToBallRotation(Vector2 pos)
     {
-		Quaternion rot = Quaternion.identity;
 		// Adds 180 so the hint points from pos toward the ball rather than away from it.
-		rot = Quaternion.Euler (0, 0, GameSettings.Angle2 (pos, mball.transform.position, 1) + 180);
-		return rot;
+		return Quaternion.Euler (0, 0, GameSettings.Angle2 (pos, mball.transform.position, 1) + 180);
 	}
 	private void show()
     {

@@ -143,7 +143,7 @@ public class vkJoinGroup : MonoBehaviour {
 							// Each click creates a new dialog from the "yesno" resource and
 							// subscribes YesNO1 to it.
 							var win = (GameObject)Instantiate(Resources.Load("yesno"),
-						                                  Vector3.zero,Quaternion.identity) as GameObject;
+						                                  Vector3.zero,Quaternion.identity);
 							win.GetComponent<MessageDialog>().SetWin("Вступление в сообщество", "Вступить в сообщество\nMini Hockey?");
 							win.GetComponent<MessageDialog>().OnResult += YesNO1;
 						}
@@ -162,7 +162,7 @@ public class vkJoinGroup : MonoBehaviour {
 						{
 							// Same flow as group 1, using the second group and its link.
 							var win = (GameObject)Instantiate(Resources.Load("yesno"),
-						                                  Vector3.zero,Quaternion.identity) as GameObject;
+						                                  Vector3.zero,Quaternion.identity);
 							win.GetComponent<MessageDialog>().SetWin("Вступление в сообщество", "Вступить в сообщество\nИгры ВКонтакте?");
 							win.GetComponent<MessageDialog>().OnResult += YesNO2;
 						}
