@@ -170,6 +170,7 @@ namespace Game.Tests
             Assert.Equal(MainController.eErrorConnect.Leave, Match.errorConnect);
 
             Application.LoadLevel("main_menu");
+            EngineLoop.Frame();
             FriendRoom(Invited());
             Handshake(1000);
             bob.fox.Send(new LeaveRoomRequest());
